@@ -1,4 +1,3 @@
-using BelvaVik.Queries;
 using Newtonsoft.Json;
 using System;
 using System.Data.SqlClient;

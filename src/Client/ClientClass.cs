@@ -10,9 +10,9 @@ namespace BelvaVik.Client
         public string ConnectionIp;
         public string ConnectionPort;
         
-        public BelvaVik.Global.Islemler.IslemTuru IslemTuru;
-        public BelvaVik.Global.Islemler.IslemDataTuru IslemDataTuru;
-        public BelvaVik.Global.Islemler.LogoDataObjectType LogoFisturu;
+        public BelvaVik.Islemler.IslemTuru IslemTuru;
+        public BelvaVik.Islemler.IslemDataTuru IslemDataTuru;
+        public BelvaVik.Islemler.LogoDataObjectType LogoFisturu;
 
         public byte[] returndata_Byte;
         public byte[] returndata_OrjByte;
