@@ -49,9 +49,9 @@ namespace BelvaVik
                 dr["DonemNo"] = ini.Read("Sql", "donemno");
                 dr["SolretorDatabase1"] = ini.Read("Sql", "rstdatabase1");
                 dr["SolretorDatabase2"] = ini.Read("Sql", "rstdatabase2");
-                dr["ObjectFlag"] = ini.Read("Sql", "objflag");
-                dr["ObjectUser"] = ini.Read("Sql", "objuser");
-                dr["ObjectPassword"] = ini.Read("Sql", "objpasword");
+                dr["ObjectFlag"] = ini.Read("obj", "objflag");
+                dr["ObjectUser"] = ini.Read("obj", "objuser");
+                dr["ObjectPassword"] = ini.Read("obj", "objpasword");
 
                 ds.Tables[ds.Tables.Count - 1].Rows.Add(dr);
 
