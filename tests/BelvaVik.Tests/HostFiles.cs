@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+
+/// <summary>
+/// The files a test changes, in the host's folder (where the code looks: beside the running
+/// program, which under dotnet test is the test host) or beside BelvaVik.dll. Disposing puts each
+/// back as it was found, and deletes the ones that were not there.
+/// </summary>
+public sealed class HostFiles : IDisposable
+{
+    public static readonly string HostDir = Path.GetDirectoryName(Application.ExecutablePath);
+    public static readonly string LibraryDir = Path.GetDirectoryName(typeof(BelvaVik.MainClass).Assembly.Location);
+
+    private readonly Dictionary<string, byte[]> found = new Dictionary<string, byte[]>();
+
+    public HostFiles(params string[] paths)
+    {
+        foreach (string path in paths)
+        {
+            found[path] = File.Exists(path) ? File.ReadAllBytes(path) : null;
+        }
+    }
+
+    public static string Host(string name) => Path.Combine(HostDir, name);
+
+    public static string Library(string name) => Path.Combine(LibraryDir, name);
+
+    /// <summary>The Settings.ini shipped beside BelvaVik.dll, put beside the host as well.</summary>
+    public HostFiles WithSettingsBesideHost()
+    {
+        if (!found.ContainsKey(Host("Settings.ini")))
+        {
+            found[Host("Settings.ini")] = File.Exists(Host("Settings.ini")) ? File.ReadAllBytes(Host("Settings.ini")) : null;
+        }
+        if (HostDir != LibraryDir)
+        {
+            File.Copy(Library("Settings.ini"), Host("Settings.ini"), true);
+        }
+        return this;
+    }
+
+    public void Dispose()
+    {
+        foreach (KeyValuePair<string, byte[]> file in found)
+        {
+            if (file.Value == null)
+            {
+                File.Delete(file.Key);
+            }
+            else
+            {
+                File.WriteAllBytes(file.Key, file.Value);
+            }
+        }
+    }
+}
