@@ -29,6 +29,7 @@ namespace BelvaVik.Client
             returndata_String = "";
             returndata_StringError = "";
             returndata_Byte = System.Text.Encoding.Default.GetBytes("");
+            returndata_OrjByte = System.Text.Encoding.Default.GetBytes("");
             Data_ = Data;
 
             try
@@ -103,15 +104,6 @@ namespace BelvaVik.Client
         {
             returndata_StringError = "Connection CLosed";
             syncFlag = true;
-            try
-            {
-                scClient.Close();
-            }
-            catch
-            {
-
-            }
-
         }
 
 
@@ -157,6 +149,8 @@ namespace BelvaVik.Client
 
             }
 
+            returndata_OrjByte = e.Data;
+            returndata_updateflag = 1;
             LogCLass_.Log("scClient_DataReceived: ", "END");
             try
             {
