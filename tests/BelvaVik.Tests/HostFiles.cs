@@ -56,3 +56,55 @@ public sealed class HostFiles : IDisposable
         }
     }
 }
+
+/// <summary>
+/// The registry keys a test changes under HKEY_CURRENT_USER (Mono's registry). Disposing puts
+/// their values back as they were found, and deletes the keys that were not there.
+/// </summary>
+public sealed class KeptRegistry : IDisposable
+{
+    private readonly Dictionary<string, Dictionary<string, object>> found = new Dictionary<string, Dictionary<string, object>>();
+
+    public KeptRegistry(params string[] keys)
+    {
+        foreach (string key in keys)
+        {
+            using (Microsoft.Win32.RegistryKey opened = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(key))
+            {
+                Dictionary<string, object> values = null;
+                if (opened != null)
+                {
+                    values = new Dictionary<string, object>();
+                    foreach (string name in opened.GetValueNames())
+                    {
+                        values[name] = opened.GetValue(name);
+                    }
+                }
+                found[key] = values;
+            }
+        }
+    }
+
+    public void Dispose()
+    {
+        foreach (KeyValuePair<string, Dictionary<string, object>> key in found)
+        {
+            if (key.Value == null)
+            {
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(key.Key, false);
+                continue;
+            }
+            using (Microsoft.Win32.RegistryKey opened = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(key.Key))
+            {
+                foreach (string name in opened.GetValueNames())
+                {
+                    opened.DeleteValue(name);
+                }
+                foreach (KeyValuePair<string, object> value in key.Value)
+                {
+                    opened.SetValue(value.Key, value.Value);
+                }
+            }
+        }
+    }
+}
