@@ -57,8 +57,8 @@ namespace BelvaVik.Lisans
         {
             client1.Dispose();
 
-            this.DialogResult = System.Windows.Forms.DialogResult.OK;
             kapat = 1;
+            this.DialogResult = System.Windows.Forms.DialogResult.OK;
             FileInfo f = new FileInfo(System.Windows.Forms.Application.StartupPath + "\\" + UYGULAMA + "_" + EX2 + ".exe");
             long s1 = f.Exists ? f.Length : 0;
             if (e.Error == null && !e.Cancelled && s1 > 0)
