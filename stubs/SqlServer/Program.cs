@@ -51,7 +51,7 @@ class TdsSession
                 else if (type == 0x10) Send(LoginAnswer());
                 else if (type == 0x01) Send(Batch(payload));
                 else if (type == 0x06) Send(Done(0x20, 0));
-                else Send(Error("TDS message type " + type + " is not supported", 0));
+                else Send(Error("TDS message type " + type + " is not supported"));
             }
         }
         catch (EndOfStreamException) { }
@@ -166,7 +166,7 @@ class TdsSession
             }
             catch (SqliteException ex)
             {
-                return w.Bytes(Error(ex.Message, 0)).ToArray();
+                return w.Bytes(Error(ex.Message)).ToArray();
             }
         }
         if (statements.Count == 0) w.Bytes(Done(0x00, 0));
@@ -255,7 +255,7 @@ class TdsSession
         return w.ToArray();
     }
 
-    static byte[] Error(string message, int line)
+    static byte[] Error(string message)
     {
         byte[] text = Encoding.Unicode.GetBytes(message);
         byte[] server = Encoding.Unicode.GetBytes("SqlServerStandIn");
@@ -265,7 +265,7 @@ class TdsSession
         w.UShort(text.Length / 2); w.Bytes(text);
         w.Byte((byte)(server.Length / 2)); w.Bytes(server);
         w.Byte(0);
-        w.Bytes(BitConverter.GetBytes(line));
+        w.Bytes(BitConverter.GetBytes(0));
         w.Bytes(Done(0x02, 0));
         return w.ToArray();
     }
