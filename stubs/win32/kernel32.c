@@ -97,20 +97,17 @@ static const char *find(const char *text, const char *section, const char *key,
 
 int GetPrivateProfileString(const char *section, const char *key, const char *def, char *retVal, int size, const char *filePath)
 {
-    const char *value = def ? def : "", *value_end = value + strlen(value), *section_end;
+    const char *value, *value_end, *section_end;
     char *text = read_all(filePath);
-    if (text && !find(text, section, key, &value, &value_end, &section_end))
+    if (!text || !find(text, section, key, &value, &value_end, &section_end))
     {
         value = def ? def : "";
         value_end = value + strlen(value);
     }
-    int length = (int)(value_end - value);
-    if (size <= 0)
-        length = 0;
-    else if (length > size - 1)
-        length = size - 1;
+    int length = 0;
     if (size > 0)
     {
+        length = (int)(value_end - value) < size - 1 ? (int)(value_end - value) : size - 1;
         memcpy(retVal, value, length);
         retVal[length] = 0;
     }
@@ -121,7 +118,7 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
 long WritePrivateProfileString(const char *section, const char *key, const char *val, const char *filePath)
 {
     char *text = read_all(filePath), *local_path = unix_path(filePath);
-    const char *value, *value_end, *section_end, *before, *after, *insert;
+    const char *value, *value_end, *section_end, *after;
     if (!text)
         text = strdup("");
     const char *line = find(text, section, key, &value, &value_end, &section_end);
@@ -144,19 +141,18 @@ long WritePrivateProfileString(const char *section, const char *key, const char 
     else if (section_end)
     {
         /* Adds the key after the section's last line. */
-        before = section_end;
-        fwrite(text, 1, before - text, f);
-        if (before > text && before[-1] != '\n')
+        fwrite(text, 1, section_end - text, f);
+        if (section_end[-1] != '\n')
             fputs("\r\n", f);
         fprintf(f, "%s=%s\r\n", key, val);
-        fputs(before, f);
+        fputs(section_end, f);
     }
     else
     {
         /* Adds the section and the key at the end of the file. */
-        insert = text + strlen(text);
+        size_t length = strlen(text);
         fputs(text, f);
-        if (insert > text && insert[-1] != '\n')
+        if (length > 0 && text[length - 1] != '\n')
             fputs("\r\n", f);
         fprintf(f, "[%s]\r\n%s=%s\r\n", section, key, val);
     }

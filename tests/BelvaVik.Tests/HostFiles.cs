@@ -19,6 +19,14 @@ public sealed class HostFiles : IDisposable
     {
         foreach (string path in paths)
         {
+            Keep(path);
+        }
+    }
+
+    private void Keep(string path)
+    {
+        if (!found.ContainsKey(path))
+        {
             found[path] = File.Exists(path) ? File.ReadAllBytes(path) : null;
         }
     }
@@ -30,10 +38,7 @@ public sealed class HostFiles : IDisposable
     /// <summary>The Settings.ini shipped beside BelvaVik.dll, put beside the host as well.</summary>
     public HostFiles WithSettingsBesideHost()
     {
-        if (!found.ContainsKey(Host("Settings.ini")))
-        {
-            found[Host("Settings.ini")] = File.Exists(Host("Settings.ini")) ? File.ReadAllBytes(Host("Settings.ini")) : null;
-        }
+        Keep(Host("Settings.ini"));
         if (HostDir != LibraryDir)
         {
             File.Copy(Library("Settings.ini"), Host("Settings.ini"), true);
