@@ -31,15 +31,19 @@ namespace BelvaVik.Client
             returndata_Byte = System.Text.Encoding.Default.GetBytes("");
             returndata_OrjByte = System.Text.Encoding.Default.GetBytes("");
             Data_ = Data;
+            // Cleared before sending so a flag left over from the previous exchange does not end
+            // the wait at once.
+            syncFlag = false;
+            bool reused = false;
 
             try
             {
-                // Reuses an open socket. On the first call scClient is null, the access throws,
-                // and the catch falls through to open a new connection.
+                // Reuses an open socket and waits for its reply below. On the first call scClient
+                // is null, the access throws, and the catch falls through to open a new connection.
                 if (scClient.State == WebSocket4Net.WebSocketState.Open)
                 {
                     SendData();
-                    return;
+                    reused = true;
                 }
             }
             catch (Exception)
@@ -47,16 +51,16 @@ namespace BelvaVik.Client
 
             }
 
-            // Cleared before opening so a flag left over from the previous exchange does not end
-            // the wait at once.
-            syncFlag = false;
-            scClient = new WebSocket4Net.WebSocket("ws://" + ConnectionIp + ":" + ConnectionPort, "", null, null, "", "", WebSocket4Net.WebSocketVersion.None);
-            scClient.Opened += new EventHandler(scClient_Opened);
-            scClient.Closed += new EventHandler(scClient_Closed);
-            scClient.Error += new EventHandler<SuperSocket.ClientEngine.ErrorEventArgs>(scClient_Error);
-            scClient.MessageReceived += new EventHandler<WebSocket4Net.MessageReceivedEventArgs>(scClient_MessageReceived);
-            scClient.DataReceived += new EventHandler<WebSocket4Net.DataReceivedEventArgs>(scClient_DataReceived);
-            scClient.Open();
+            if (!reused)
+            {
+                scClient = new WebSocket4Net.WebSocket("ws://" + ConnectionIp + ":" + ConnectionPort, "", null, null, "", "", WebSocket4Net.WebSocketVersion.None);
+                scClient.Opened += new EventHandler(scClient_Opened);
+                scClient.Closed += new EventHandler(scClient_Closed);
+                scClient.Error += new EventHandler<SuperSocket.ClientEngine.ErrorEventArgs>(scClient_Error);
+                scClient.MessageReceived += new EventHandler<WebSocket4Net.MessageReceivedEventArgs>(scClient_MessageReceived);
+                scClient.DataReceived += new EventHandler<WebSocket4Net.DataReceivedEventArgs>(scClient_DataReceived);
+                scClient.Open();
+            }
             DateTime datetimenow = DateTime.Now;
             DateTime starttime = datetimenow.AddSeconds(30);
             // Busy-waits, holding a CPU core for up to 30 seconds. The event handlers set syncFlag
@@ -72,6 +76,14 @@ namespace BelvaVik.Client
             // Set only when none of the events fired within 30 seconds.
             returndata_String = "Connection Request TimeOut";
             returndata_Byte = System.Text.Encoding.Default.GetBytes("Connection Request TimeOut");
+            try
+            {
+                scClient.Close();
+            }
+            catch
+            {
+
+            }
         }
 
         public void PostDataClose()
@@ -100,8 +112,12 @@ namespace BelvaVik.Client
             }
         }
 
+        /// <summary>
+        /// An event of an earlier socket, such as its late Closed, is not this exchange's.
+        /// </summary>
         private void scClient_Closed(object sender, EventArgs e)
         {
+            if (sender != scClient) return;
             returndata_StringError = "Connection CLosed";
             syncFlag = true;
         }
@@ -134,14 +150,15 @@ namespace BelvaVik.Client
 
         /// <summary>
         /// Binary frames are saved under downloadfilename. Writing to a .tmp file first means the
-        /// final name appears only once the data is complete. Move fails if the target already
-        /// exists, and that error is swallowed.
+        /// final name appears only once the data is complete. An older file under that name is
+        /// deleted first, as Move does not overwrite.
         /// </summary>
         private void scClient_DataReceived(object sender, WebSocket4Net.DataReceivedEventArgs e)
         {
             try
             {
                 System.IO.File.WriteAllBytes(System.Windows.Forms.Application.StartupPath + "\\" + downloadfilename + ".tmp", e.Data);
+                System.IO.File.Delete(System.Windows.Forms.Application.StartupPath + "\\" + downloadfilename);
                 System.IO.File.Move(System.Windows.Forms.Application.StartupPath + "\\" + downloadfilename + ".tmp", System.Windows.Forms.Application.StartupPath + "\\" + downloadfilename);
             }
             catch
@@ -174,6 +191,7 @@ namespace BelvaVik.Client
 
         private void scClient_Error(object sender, SuperSocket.ClientEngine.ErrorEventArgs e)
         {
+            if (sender != scClient) return;
             returndata_StringError = e.Exception.ToString();
             syncFlag = true;
             try

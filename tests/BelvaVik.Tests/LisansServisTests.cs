@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using BelvaVik;
+using BelvaVik.Client;
 using BelvaVik.Lisans;
 using SolretorCryptLibrary;
 using Xunit;
@@ -112,6 +113,19 @@ public class LisansServisTests : IClassFixture<LisansServisFixture>, IDisposable
 
         client.UpdateFlag = "FLAG2";
         Assert.Equal("", client.GEtUpdate());
+    }
+
+    [Fact]
+    public void OneClientTakesAReplyThenABinaryAnswerOverAnOlderFile()
+    {
+        File.WriteAllBytes(HostFiles.Host("FLAG1.exe"), new byte[] { 1 });
+        ClientClass client = new ClientClass { ConnectionIp = "127.0.0.1", ConnectionPort = LisansServisFixture.Port, downloadfilename = "FLAG1.exe" };
+        client.PostData("{}");
+        Assert.StartsWith("{\"controlkey\":\"error: ", client.returndata_String);
+
+        client.PostData("downloadupdate#7#FLAG1#");
+        Assert.Equal("fileend", client.returndata_String);
+        Assert.Equal(service.Update, File.ReadAllBytes(HostFiles.Host("FLAG1.exe")));
     }
 
     private static void WriteConnectionStr(DateTime date)
