@@ -69,6 +69,10 @@ namespace BelvaVik.Lisans
         {
             try
             {
+                if (unvantex.Tag != null && !unvantex.Tag.Equals(""))
+                {
+                    kodutex.Text = GlobalClass.generateUser(10).ToString();
+                }
                 unvantex.Tag = "";
                 unvantex.Text = "";
                 yetkilitex.Text = "";
@@ -193,7 +197,7 @@ namespace BelvaVik.Lisans
                 GlobalClass.musteriverginumarasi = verginotex.Text;
 
             }
-            catch (Exception e1) { MessageBox.Show("SaveData= " + e1.ToString(), "Dikkat", MessageBoxButtons.OK, MessageBoxIcon.Error); }
+            catch (Exception e1) { MessageBox.Show("SaveData= " + e1.ToString(), "Dikkat", MessageBoxButtons.OK, MessageBoxIcon.Error); return; }
             this.DialogResult = DialogResult.OK;
             this.Close();
         }

@@ -17,29 +17,51 @@ public class DialogTests
             + "\"Table5\":[{\"ID\":\"5\",\"KOD\":\"K5\",\"UNVAN\":\"Örnek Ticaret\",\"YETKILI\":\"Ayşe\",\"VERGINO\":\"1234567890\",\"VERGIDAIRESI\":\"Kadıköy\","
             + "\"TEL\":\"02160000000\",\"GSM\":\"05320000000\",\"EMAIL\":\"a@b.c\",\"IL\":\"İstanbul\",\"ILCE\":\"Kadıköy\",\"ADRES\":\"Moda\",\"WEB\":\"\",\"SEKTOR\":\"2\"}]}";
         GlobalClass.apiurl_value = "http://licensing.example";
-        string unvan = "", sektor = "", unvanRequired = "", apiError = "";
-        bool openAfterRefusal = false;
+        string unvan = "", sektor = "", unvanRequired = "", apiError = "", saveError = "", kodu = "";
+        bool openAfterRefusal = false, openAfterError = false;
+        string apierror = HostFiles.Host("apierror.txt");
 
-        using (new HostFiles(HostFiles.Host("apierror.txt")))
+        using (new HostFiles(apierror))
         {
-            Run(() => new musterikayit().ShowDialog(),
-                On<musterikayit>(form =>
-                {
-                    Control<TextBox>(form, "verginotex").Text = "1234567890";
-                    unvan = Control<TextBox>(form, "unvantex").Text;
-                    sektor = Control<ComboBox>(form, "sektorcombo").Text;
-                    Control<TextBox>(form, "unvantex").Text = "";
-                    Click(form, "button1");
-                }),
-                OnMessage(text => unvanRequired = text),
-                On<musterikayit>(form =>
-                {
-                    openAfterRefusal = form.Visible;
-                    Control<TextBox>(form, "unvantex").Text = "Örnek Ticaret Ltd.";
-                    Click(form, "button1");
-                }),
-                OnMessage(text => apiError = text),
-                On<musterikayit>(form => form.Close()));
+            try
+            {
+                Run(() => new musterikayit().ShowDialog(),
+                    On<musterikayit>(form =>
+                    {
+                        Control<TextBox>(form, "verginotex").Text = "1234567890";
+                        unvan = Control<TextBox>(form, "unvantex").Text;
+                        sektor = Control<ComboBox>(form, "sektorcombo").Text;
+                        Control<TextBox>(form, "unvantex").Text = "";
+                        Click(form, "button1");
+                    }),
+                    OnMessage(text => unvanRequired = text),
+                    On<musterikayit>(form =>
+                    {
+                        openAfterRefusal = form.Visible;
+                        Control<TextBox>(form, "unvantex").Text = "Örnek Ticaret Ltd.";
+                        Click(form, "button1");
+                    }),
+                    OnMessage(text => apiError = text),
+                    On<musterikayit>(form =>
+                    {
+                        // The API's error can't be logged either: the save throws.
+                        File.Delete(apierror);
+                        Directory.CreateDirectory(apierror);
+                        Click(form, "button1");
+                    }),
+                    OnMessage(text => saveError = text),
+                    On<musterikayit>(form =>
+                    {
+                        openAfterError = form.Visible;
+                        Control<TextBox>(form, "verginotex").Text = "9999999999";
+                        kodu = Control<Label>(form, "kodutex").Text;
+                        form.Close();
+                    }));
+            }
+            finally
+            {
+                if (Directory.Exists(apierror)) Directory.Delete(apierror);
+            }
         }
 
         Assert.Equal("Örnek Ticaret", unvan);
@@ -47,6 +69,9 @@ public class DialogTests
         Assert.Equal("Unvanı Gerekli", unvanRequired);
         Assert.True(openAfterRefusal);
         Assert.StartsWith("Müşteri Kayıt ApiError" + Environment.NewLine + "ApiError- ", apiError);
+        Assert.StartsWith("SaveData= ", saveError);
+        Assert.True(openAfterError);
+        Assert.NotEqual("K5", kodu);
     }
 
     [Fact]
