@@ -69,7 +69,7 @@ namespace BelvaVik.Lisans
                 }
                 catch (Exception)
                 {
-
+                    this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
                 }
             }
             else

@@ -124,8 +124,8 @@ public class DialogTests
     {
         string site = Path.Combine(Path.GetTempPath(), "belvavik-site-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(site);
-        byte[] update = new byte[300000];
-        new Random(1).NextBytes(update);
+        // An update that can be started: a program of Mono's own that prints its usage and exits.
+        byte[] update = File.ReadAllBytes("/usr/lib/mono/4.5/gacutil.exe");
         File.WriteAllBytes(Path.Combine(site, "Uygulama_1.3.0.exe"), update);
         DialogResult found = DialogResult.None, missing = DialogResult.None;
         int progress = 0;
