@@ -22,7 +22,7 @@ namespace BelvaVik
                 String VT_WRITE = spstr[3];
 
                 #region License
-                if (IslemTuru.ToLower().ToString().Equals(Islemler.IslemTuru.License.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.License.ToString().ToLower().ToString()))
                 {
                     try
                     {
@@ -37,7 +37,7 @@ namespace BelvaVik
                 #endregion [License]
 
                 #region Getsetting
-                if (IslemTuru.ToLower().ToString().Equals(Islemler.IslemTuru.Getsetting.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.Getsetting.ToString().ToLower().ToString()))
                 {
                     try
                     {
@@ -52,7 +52,7 @@ namespace BelvaVik
                 #endregion [Getsetting]
 
                 #region Sqlquery
-                if (IslemTuru.ToLower().ToString().Equals(Islemler.IslemTuru.Sqlquery.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.Sqlquery.ToString().ToLower().ToString()))
                 {
                     try
                     {
@@ -68,7 +68,7 @@ namespace BelvaVik
 
 
                 #region SetDatabase
-                if (IslemTuru.ToLower().ToString().Equals(Islemler.IslemTuru.SetDatabase.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.SetDatabase.ToString().ToLower().ToString()))
                 {
                     try
                     {
@@ -83,7 +83,7 @@ namespace BelvaVik
                 #endregion [SetDatabase]
 
                 #region GetDatabase
-                if (IslemTuru.ToLower().ToString().Equals(Islemler.IslemTuru.GetDatabase.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.GetDatabase.ToString().ToLower().ToString()))
                 {
                     try
                     {
