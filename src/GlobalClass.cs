@@ -314,7 +314,7 @@ namespace BelvaVik
                 ascciRakam = 97;
             for (int i = 0; i < boyut; i++)
             {
-                ascciBaslangic = rnd.Next(ascciRakam, ascciRakam + 25);
+                ascciBaslangic = rnd.Next(ascciRakam, ascciRakam + 26);
                 char karakter;
                 karakter = Convert.ToChar(ascciBaslangic);
                 sonuc += karakter.ToString();
