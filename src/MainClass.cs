@@ -10,9 +10,7 @@ namespace BelvaVik
     {
         public string GetData(string value)
         {
-            LogCLass logging = new LogCLass();
-            string data = value;
-            string[] spstr = data.Split(new string[] { "<>#<>" }, StringSplitOptions.None);
+            string[] spstr = value.Split(new string[] { "<>#<>" }, StringSplitOptions.None);
 
             try
             {
@@ -22,12 +20,12 @@ namespace BelvaVik
                 String VT_WRITE = spstr[3];
 
                 #region License
-                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.License.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().Equals(Islemler.IslemTuru.License.ToString().ToLower()))
                 {
                     try
                     {
                         LisansClass lc = new LisansClass();
-                        return lc.GetLisans(DataType.ToString(), VT_WRITE);
+                        return lc.GetLisans(DataType, VT_WRITE);
                     }
                     catch (Exception ex)
                     {
@@ -37,12 +35,12 @@ namespace BelvaVik
                 #endregion [License]
 
                 #region Getsetting
-                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.Getsetting.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().Equals(Islemler.IslemTuru.Getsetting.ToString().ToLower()))
                 {
                     try
                     {
                         SettingClass sc = new SettingClass();
-                        return sc.GetSetting(DataType.ToString());
+                        return sc.GetSetting(DataType);
                     }
                     catch (Exception ex)
                     {
@@ -52,12 +50,12 @@ namespace BelvaVik
                 #endregion [Getsetting]
 
                 #region Sqlquery
-                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.Sqlquery.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().Equals(Islemler.IslemTuru.Sqlquery.ToString().ToLower()))
                 {
                     try
                     {
                         SqlQueryClass sc = new SqlQueryClass();
-                        return sc.SqlQuery(DataType.ToString(), VT_WRITE);
+                        return sc.SqlQuery(DataType, VT_WRITE);
                     }
                     catch (Exception ex)
                     {
@@ -68,7 +66,7 @@ namespace BelvaVik
 
 
                 #region SetDatabase
-                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.SetDatabase.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().Equals(Islemler.IslemTuru.SetDatabase.ToString().ToLower()))
                 {
                     try
                     {
@@ -83,12 +81,12 @@ namespace BelvaVik
                 #endregion [SetDatabase]
 
                 #region GetDatabase
-                if (IslemTuru.ToLowerInvariant().ToString().Equals(Islemler.IslemTuru.GetDatabase.ToString().ToLower().ToString()))
+                if (IslemTuru.ToLowerInvariant().Equals(Islemler.IslemTuru.GetDatabase.ToString().ToLower()))
                 {
                     try
                     {
                         DatabaseGetSetCLass dbgs = new DatabaseGetSetCLass();
-                        return dbgs.ReadDatabase(DataType.ToString(), VT_WRITE);
+                        return dbgs.ReadDatabase(DataType, VT_WRITE);
                     }
                     catch (Exception ex)
                     {
