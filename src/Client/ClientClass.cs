@@ -62,10 +62,10 @@ namespace BelvaVik.Client
                 scClient.Open();
             }
             DateTime datetimenow = DateTime.Now;
-            DateTime starttime = datetimenow.AddSeconds(30);
+            DateTime endtime = datetimenow.AddSeconds(30);
             // Busy-waits, holding a CPU core for up to 30 seconds. The event handlers set syncFlag
             // from another thread.
-            while (starttime > datetimenow)
+            while (endtime > datetimenow)
             {
                 datetimenow = DateTime.Now;
                 if (syncFlag == true)
