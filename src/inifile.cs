@@ -27,7 +27,7 @@ namespace BelvaVik
         public String Read(String section, String key)
         {
             System.Text.StringBuilder retVal = new System.Text.StringBuilder(255);
-            int i = GetPrivateProfileString(section, key, "", retVal, 255, this.filePath);
+            GetPrivateProfileString(section, key, "", retVal, 255, this.filePath);
             return retVal.ToString();
         }
     }
