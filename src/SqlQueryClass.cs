@@ -10,8 +10,6 @@ namespace BelvaVik
 {
     public class SqlQueryClass
     {
-        SqlConnection con = new SqlConnection();
-        SqlCommand cmd = new SqlCommand();
         public string SqlQuery(string DataType, string Query)
         {
             SqlConnection con = new SqlConnection();
