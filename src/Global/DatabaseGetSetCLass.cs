@@ -104,8 +104,6 @@ namespace BelvaVik.Global
             GlobalClass.ReadSetting();
             try
             {
-                string tmparr = Data;
-
                 DataRow myNewRowxMain;
 
                 DataSet myDataSetRetMain = new DataSet();
@@ -141,7 +139,7 @@ namespace BelvaVik.Global
                 {
                     // Matching is by application number only and is exact and case-sensitive. No
                     // match gives an empty DATA element or JSON.
-                    if (DataRowMain["UYGULAMANO"].Equals(tmparr))
+                    if (DataRowMain["UYGULAMANO"].Equals(Data))
                     {
                         myNewRowxMain = myDataSetRetMain.Tables[0].NewRow();
                         myNewRowxMain["SERINO"] = DataRowMain["SERINO"].ToString();
@@ -151,7 +149,7 @@ namespace BelvaVik.Global
                         // from the stored row.
                         try
                         {
-                            myNewRowxMain["FIRMANO"] = int.Parse(GlobalClass.FirmaNo).ToString(); ;
+                            myNewRowxMain["FIRMANO"] = int.Parse(GlobalClass.FirmaNo).ToString();
                         }
                         catch
                         {
@@ -159,7 +157,7 @@ namespace BelvaVik.Global
                         }
                         try
                         {
-                            myNewRowxMain["DONEMNO"] = int.Parse(GlobalClass.DonemNo).ToString(); ;
+                            myNewRowxMain["DONEMNO"] = int.Parse(GlobalClass.DonemNo).ToString();
                         }
                         catch
                         {
