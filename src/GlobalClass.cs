@@ -308,15 +308,14 @@ namespace BelvaVik
         public static string RasteleHarf(int boyut, bool kucukHarf)
         {
             string sonuc = "";
-            int ascciBaslangic;
-            int ascciRakam = 65;
+            int asciiKod;
+            int asciiBaslangic = 65;
             if (kucukHarf)
-                ascciRakam = 97;
+                asciiBaslangic = 97;
             for (int i = 0; i < boyut; i++)
             {
-                ascciBaslangic = rnd.Next(ascciRakam, ascciRakam + 26);
-                char karakter;
-                karakter = Convert.ToChar(ascciBaslangic);
+                asciiKod = rnd.Next(asciiBaslangic, asciiBaslangic + 26);
+                char karakter = Convert.ToChar(asciiKod);
                 sonuc += karakter.ToString();
             }
             return sonuc;
