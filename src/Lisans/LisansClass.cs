@@ -446,7 +446,7 @@ namespace BelvaVik.Lisans
             string grupid = "";
             string sunucuadi = "";
             sunucuadi = iniz.Read("LisansServerName", "value");
-            String firma = "";
+            String versiyon = "";
             try
             {
                 string lisansjson = "";
@@ -466,7 +466,7 @@ namespace BelvaVik.Lisans
                     {
                         if (Item["TIP"].ToString().Equals("20") && Item["UYGULAMA_ID"].ToString().Equals(UygulamaNo_) && Item["VERSIYON_NO"].ToString().Equals(VersiyonNo_) && Item["GRUP_ID"].ToString().Equals(grupid))
                         {
-                            firma = Item["VERSIYON"].ToString();
+                            versiyon = Item["VERSIYON"].ToString();
                         }
                     }
                 }
@@ -474,7 +474,7 @@ namespace BelvaVik.Lisans
             catch (Exception)
             {
             }
-            return firma;
+            return versiyon;
         }
 
         /// <summary>
@@ -493,9 +493,9 @@ namespace BelvaVik.Lisans
             string grupid = "";
             string sunucuadi = "";
             sunucuadi = iniz.Read("LisansServerName", "value");
-            String firma = "";
+            String guncelversiyon = "";
             Int64 vercontrol2 = 0;
-            string dbfirma = "";
+            string dbversiyon = "";
             Int64 vercontrol1 = 0;
             try
             {
@@ -525,7 +525,7 @@ namespace BelvaVik.Lisans
                         {
                             try
                             {
-                                dbfirma = Item["EX2"].ToString();
+                                dbversiyon = Item["EX2"].ToString();
                                 vercontrol2 = System.Convert.ToInt64(Item["EX2"].ToString().Replace(".", ""));
                             }
                             catch (Exception)
@@ -537,13 +537,13 @@ namespace BelvaVik.Lisans
 
                 if (vercontrol2 > vercontrol1)
                 {
-                    firma = dbfirma;
+                    guncelversiyon = dbversiyon;
                 }
             }
             catch (Exception)
             {
             }
-            return firma;
+            return guncelversiyon;
         }
     }
 }
