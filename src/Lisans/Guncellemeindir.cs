@@ -60,8 +60,8 @@ namespace BelvaVik.Lisans
             kapat = 1;
             this.DialogResult = System.Windows.Forms.DialogResult.OK;
             FileInfo f = new FileInfo(System.Windows.Forms.Application.StartupPath + "\\" + UYGULAMA + "_" + EX2 + ".exe");
-            long s1 = f.Exists ? f.Length : 0;
-            if (e.Error == null && !e.Cancelled && s1 > 0)
+            long boyut = f.Exists ? f.Length : 0;
+            if (e.Error == null && !e.Cancelled && boyut > 0)
             {
                 try
                 {
