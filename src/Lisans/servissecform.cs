@@ -20,13 +20,6 @@ namespace BelvaVik.Lisans
         }
         private void servissecform_Load(object sender, EventArgs e)
         {
-            
-            string lisansack = "";
-            string lisansopendate = "";
-            //INI dosyasından okuyalım
-            inifile Ini;
-            Ini = new inifile(Path.GetDirectoryName(Application.ExecutablePath) + @"\" + "SolretorServis.ini");
-            lisansopendate = Ini.Read("LisansServis", "value");
             JObject jsonObjectData = JObject.Parse(GlobalClass.LisansData);
             foreach (var tdata in jsonObjectData["Table"])
             {
