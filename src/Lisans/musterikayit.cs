@@ -43,7 +43,7 @@ namespace BelvaVik.Lisans
         }
         private void musterikayit_Load(object sender, EventArgs e)
         {
-            kodutex.Text = GlobalClass.generateUser(10).ToString();
+            kodutex.Text = GlobalClass.generateUser(10);
             sektoryukle();
         }
 
@@ -71,7 +71,7 @@ namespace BelvaVik.Lisans
             {
                 if (unvantex.Tag != null && !unvantex.Tag.Equals(""))
                 {
-                    kodutex.Text = GlobalClass.generateUser(10).ToString();
+                    kodutex.Text = GlobalClass.generateUser(10);
                 }
                 unvantex.Tag = "";
                 unvantex.Text = "";
