@@ -124,7 +124,9 @@ namespace BelvaVik.Client
 
 
         /// <summary>
-        /// A single text reply completes the exchange, so the socket is closed after it.
+        /// A single text reply completes the exchange, so the socket is closed after it, before
+        /// the waiting caller goes on and could reuse it. That close is no error, so its Closed
+        /// event is not handled.
         /// </summary>
         private void scClient_MessageReceived(object sender, WebSocket4Net.MessageReceivedEventArgs e)
         {
@@ -137,21 +139,22 @@ namespace BelvaVik.Client
             {
 
             }
-            syncFlag = true;
             try
             {
+                scClient.Closed -= scClient_Closed;
                 scClient.Close();
             }
             catch
             {
 
             }
+            syncFlag = true;
         }
 
         /// <summary>
         /// Binary frames are saved under downloadfilename. Writing to a .tmp file first means the
         /// final name appears only once the data is complete. An older file under that name is
-        /// deleted first, as Move does not overwrite.
+        /// deleted first, as Move does not overwrite. The socket is closed as after a text reply.
         /// </summary>
         private void scClient_DataReceived(object sender, WebSocket4Net.DataReceivedEventArgs e)
         {
@@ -177,15 +180,16 @@ namespace BelvaVik.Client
             {
 
             }
-            syncFlag = true;
             try
             {
+                scClient.Closed -= scClient_Closed;
                 scClient.Close();
             }
             catch
             {
 
             }
+            syncFlag = true;
         }
 
 
